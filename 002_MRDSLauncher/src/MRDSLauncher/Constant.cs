@@ -248,7 +248,7 @@ namespace Common
                 byte[] ySalt;
                 if (string.IsNullOrEmpty(serialNumber) == true)
                 {
-                    ySalt = Encoding.ASCII.GetBytes("DEFAULT_SERIAL_PLACEHOLDER");
+                    ySalt = Encoding.ASCII.GetBytes("DEFAULT_KEY_PLACEHOLDER");
                 }
                 else
                 {
@@ -257,7 +257,7 @@ namespace Common
                 byte[] ySalt2;
                 if (string.IsNullOrEmpty(secondKey) == true)
                 {
-                    ySalt2 = Encoding.ASCII.GetBytes("DEFAULT_SECOND_KEY_PLACEHOLDER");
+                    ySalt2 = Encoding.ASCII.GetBytes("DEFAULT_SALT_PLACEHOLDER");
                 }
                 else
                 {
@@ -296,7 +296,7 @@ namespace Common
                 byte[] ySalt;
                 if (string.IsNullOrEmpty(serialNumber) == true)
                 {
-                    ySalt = Encoding.ASCII.GetBytes("DEFAULT_SERIAL_PLACEHOLDER");
+                    ySalt = Encoding.ASCII.GetBytes("DEFAULT_KEY_PLACEHOLDER");
                 }
                 else
                 {
@@ -305,7 +305,7 @@ namespace Common
                 byte[] ySalt2;
                 if (string.IsNullOrEmpty(secondKey) == true)
                 {
-                    ySalt2 = Encoding.ASCII.GetBytes("DEFAULT_SECOND_KEY_PLACEHOLDER");
+                    ySalt2 = Encoding.ASCII.GetBytes("DEFAULT_SALT_PLACEHOLDER");
                 }
                 else
                 {
