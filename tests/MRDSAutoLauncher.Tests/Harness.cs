@@ -18,7 +18,7 @@ using Lib = CommonLibrary::Common;
 namespace MRDSAutoLauncher.Tests
 {
     /// <summary>
-    /// Both editions of the MRDS stand-in (stubs/mrds/setup), in a registry and HOME of the tests' own.
+    /// Both editions of the MRDS stand-in (stubs/mrds/setup), in a registry of the tests' own.
     /// </summary>
     static class Mrds
     {
@@ -30,7 +30,8 @@ namespace MRDSAutoLauncher.Tests
         static Mrds()
         {
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Base, "registry"));
-            Environment.SetEnvironmentVariable("HOME", Base);
+            //--- Mono keeps HKEY_CURRENT_USER under the HOME that it started with: point that store here too
+            typeof(RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler").GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Path.Combine(Base, "user"));
             string setup = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/mrds/setup"));
             foreach (string edition in new[] { "", "Express" })
             {

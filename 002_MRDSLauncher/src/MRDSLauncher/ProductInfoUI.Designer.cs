@@ -75,6 +75,7 @@ namespace MRDSLauncher
             this.textBoxCopyright.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
             this.textBoxCopyright.Size = new System.Drawing.Size(468, 110);
             this.textBoxCopyright.TabIndex = 4;
+            this.textBoxCopyright.TabStop = false;
             // 
             // label3
             // 
