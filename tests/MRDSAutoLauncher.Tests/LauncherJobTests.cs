@@ -44,13 +44,28 @@ namespace MRDSAutoLauncher.Tests
         }
 
         [Fact]
-        public void WithoutMrdsTheUserIsToldToInstallItAndTheProgramEnds()
+        public void WithBothEditionsCancellingTheQuestionEndsTheProgramDeployingNothing()
+        {
+            Mrds.Register(true, true);
+            Package package = new Package().Add("a.txt");
+            Run run = new Run { Answer = message => DialogResult.Cancel }.Launcher(package.Save());
+
+            Assert.Equal("You should select one among the two MRDS editions", run.Messages[1]);
+            Assert.Null(run.Deployed);
+            Assert.False(Directory.Exists(Mrds.Standard + package.Folder));
+            Assert.Equal("", RegistryHelper.GetDefaultMRDSRootDirectory());
+        }
+
+        [Fact]
+        public void WithoutMrdsTheUserIsToldToInstallItAndTheProgramEndsDeployingNothing()
         {
             Mrds.Register(false, false);
-            Run run = new Run().Launcher();
+            Package package = new Package().Add("a.txt");
+            Run run = new Run().Launcher(package.Save());
 
             Assert.Equal(new[] { "You need to install Microsoft Robotics Developer Studio in order to open MRDS package file" }, run.Messages);
             Assert.Null(run.Deployed);
+            Assert.False(Directory.Exists(Mrds.Standard + package.Folder));
         }
 
         [Fact]

@@ -688,6 +688,7 @@ namespace MRDSLauncher
                     {
                         MessageBox.Show("You should select one among the two MRDS editions");
                         System.Windows.Forms.Application.Exit();
+                        return;
                     }
                     else if (result == DialogResult.Yes)
                     {
@@ -705,6 +706,7 @@ namespace MRDSLauncher
             {
                 MessageBox.Show("You need to install Microsoft Robotics Developer Studio in order to open MRDS package file");
                 System.Windows.Forms.Application.Exit();
+                return;
             }
 
             if (_args.Length > 0)
