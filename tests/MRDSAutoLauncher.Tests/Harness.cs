@@ -39,7 +39,7 @@ namespace MRDSAutoLauncher.Tests
             }
         }
 
-        public static void Register(bool standard, bool express, string defaultRoot = null)
+        public static void Register(bool standard, bool express)
         {
             RegistryKey folders = Registry.LocalMachine.CreateSubKey(FoldersKey);
             foreach (string root in new[] { Standard, Express })
@@ -53,14 +53,14 @@ namespace MRDSAutoLauncher.Tests
                     folders.DeleteValue(root, false);
                 }
             }
-            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\\MRDSAutoLauncher").SetValue("DefaultMRDSRootDirectory", defaultRoot ?? "");
+            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\\MRDSAutoLauncher").SetValue("DefaultMRDSRootDirectory", "");
         }
 
-        /// <summary>The lines that the stand-in programs wrote to launched.log in the root, waiting for them to run.</summary>
-        public static string[] Launched(int count, string root = null)
+        /// <summary>The lines that the stand-in programs wrote to launched.log in the Standard root, waiting for the first.</summary>
+        public static string[] Launched()
         {
-            string log = (root ?? Standard) + "launched.log";
-            for (int i = 0; i < 50 && (!File.Exists(log) || File.ReadAllLines(log).Length < count); i++)
+            string log = Standard + "launched.log";
+            for (int i = 0; i < 50 && !(File.Exists(log) && File.ReadAllText(log).EndsWith("\n")); i++)
             {
                 Thread.Sleep(100);
             }

@@ -118,7 +118,7 @@ namespace MRDSAutoLauncher.Tests
             Package package = new Package().Add(@"robot\robot.csproj").Add(@"robot\robot.csproj.bak");
             new Run().Launcher(package.Save());
 
-            string launched = Assert.Single(Mrds.Launched(1));
+            string launched = Assert.Single(Mrds.Launched());
             Assert.StartsWith("dssprojectmigration.exe ", launched);
             Assert.EndsWith("robot", launched);
             Assert.True(File.Exists(Mrds.Standard + package.Folder + @"robot\robot.csproj"));
@@ -166,7 +166,7 @@ namespace MRDSAutoLauncher.Tests
             Run run = new Run().Launcher(package.Save());
 
             Assert.Equal(target, run.Target);
-            Assert.Equal(new[] { command + package.Folder + target }, Mrds.Launched(1));
+            Assert.Equal(new[] { command + package.Folder + target }, Mrds.Launched());
         }
 
         [Fact]
@@ -180,7 +180,7 @@ namespace MRDSAutoLauncher.Tests
 
             string manifest = Mrds.Standard + package.Folder + "world.launcher.manifest.xml";
             Assert.Contains("<dssp:Service>world.xml</dssp:Service>", File.ReadAllText(manifest));
-            string launched = Assert.Single(Mrds.Launched(1));
+            string launched = Assert.Single(Mrds.Launched());
             Assert.StartsWith("DssHost.exe /p:50000 /t:50001 /m:", launched);
             Assert.EndsWith(@"\world.launcher.manifest.xml", launched);
         }
@@ -193,7 +193,7 @@ namespace MRDSAutoLauncher.Tests
             package.Header.PostEventCommand = @"bin\vpl.exe";
             new Run().Launcher(package.Save());
 
-            Assert.Equal(new[] { "vpl.exe " }, Mrds.Launched(1));
+            Assert.Equal(new[] { "vpl.exe " }, Mrds.Launched());
         }
     }
 }
