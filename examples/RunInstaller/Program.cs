@@ -16,6 +16,15 @@ namespace RunInstaller
         {
             MRDSAutoLauncherInstaller installer = new MRDSAutoLauncherInstaller();
             installer.Context = new InstallContext(null, args);
+            // Mono's InstallContext lowercases the values too: hand them on as given, as a setup does.
+            foreach (string arg in args)
+            {
+                string[] pair = arg.Split(new[] { '=' }, 2);
+                if (pair.Length == 2)
+                {
+                    installer.Context.Parameters[pair[0]] = pair[1];
+                }
+            }
             if (args.Length > 0 && args[0] == "/u")
             {
                 installer.Uninstall(new Hashtable());

@@ -15,7 +15,7 @@ namespace MRDSAutoLauncher.Tests
         public void InstallCopiesPackageBuilderIntoTheRootAndBinOfEachEdition()
         {
             Mrds.Register(true, true);
-            string setup = Mrds.Base + "/setup/";
+            string setup = Mrds.Base + "/Setup/";
             Directory.CreateDirectory(setup);
             File.WriteAllText(setup + "PackageBuilder.exe", "new");
             File.WriteAllText(Mrds.Express + @"bin\PackageBuilder.exe", "old");
