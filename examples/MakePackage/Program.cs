@@ -49,8 +49,8 @@ namespace MakePackage
                 fileData.Write(fileByte, 0, fileByte.Length);
             }
 
-            byte[] encodedHeader = SerializeHelper.Encode(Encoding.ASCII.GetBytes(SerializeHelper.ToXml(mrdsHeader, typeof(MRDSHeader))), string.Empty, string.Empty);
-            byte[] encodedFileList = SerializeHelper.Encode(Encoding.ASCII.GetBytes(SerializeHelper.ToXml(targetHeader, typeof(AddtionalFileHeader))), string.Empty, string.Empty);
+            byte[] encodedHeader = SerializeHelper.Encode(Encoding.UTF8.GetBytes(SerializeHelper.ToXml(mrdsHeader, typeof(MRDSHeader))), string.Empty, string.Empty);
+            byte[] encodedFileList = SerializeHelper.Encode(Encoding.UTF8.GetBytes(SerializeHelper.ToXml(targetHeader, typeof(AddtionalFileHeader))), string.Empty, string.Empty);
 
             using (BinaryWriter binWriter = new BinaryWriter(File.Create(args[0])))
             {

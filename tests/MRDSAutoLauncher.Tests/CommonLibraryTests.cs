@@ -19,10 +19,10 @@ namespace MRDSAutoLauncher.Tests
             string package = source + ".mrds";
             File.WriteAllText(source, "robot");
             File.SetLastWriteTime(source, Package.Time);
-            Assembly.Load("MakePackage").EntryPoint.Invoke(null, new object[] { new[] { package, source, folder + @"config\robot.xml", source, folder + @"src\robot.cs" } });
+            Assembly.Load("MakePackage").EntryPoint.Invoke(null, new object[] { new[] { package, source, folder + @"config\机器人.xml", source, folder + @"src\robot.cs" } });
             Run run = new Run().Launcher(package);
 
-            Assert.Equal(new[] { folder + @"config\robot.xml", folder + @"src\robot.cs" }, run.Deployed);
+            Assert.Equal(new[] { folder + @"config\机器人.xml", folder + @"src\robot.cs" }, run.Deployed);
             Assert.Equal(new[] { "MRDS Auto Launcher", "http://www.brataro.net", "DeployOnly (Without AutoRunning)" }, new[] { run.Author, run.Url, run.Type });
             foreach (string deployed in run.Deployed)
             {
@@ -37,6 +37,7 @@ namespace MRDSAutoLauncher.Tests
         {
             Lib.MRDSHeader header = new Package().Header;
             header.IsSecondKeyNeeded = true;
+            header.Manufacturer = "机器人公司";
             Lib.MRDSHeader read = (Lib.MRDSHeader)Lib.SerializeHelper.FromXml(Lib.SerializeHelper.ToXml(header, typeof(Lib.MRDSHeader)), typeof(Lib.MRDSHeader));
             Assert.Equal(new object[] { header.PackageGUID, header.Manufacturer, "", false, true },
                 new object[] { read.PackageGUID, read.Manufacturer, read.PostEventCommand, read.IsSerialNumberNeeded, read.IsSecondKeyNeeded });

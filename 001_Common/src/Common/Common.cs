@@ -138,9 +138,9 @@ namespace Common
         {
             XmlSerializer ser = new XmlSerializer(ObjType);
             MemoryStream memStream = new MemoryStream();
-            XmlTextWriter xmlWriter = new XmlTextWriter(memStream, Encoding.ASCII);
+            XmlTextWriter xmlWriter = new XmlTextWriter(memStream, new UTF8Encoding(false));
             ser.Serialize(xmlWriter, Obj);
-            string xml = Encoding.ASCII.GetString(memStream.GetBuffer(), 0, (int)memStream.Length);
+            string xml = Encoding.UTF8.GetString(memStream.GetBuffer(), 0, (int)memStream.Length);
             return xml;
         }
 

@@ -209,9 +209,9 @@ namespace Common
         {
             XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(ObjType);
             MemoryStream ms = new MemoryStream();
-            XmlTextWriter XmlWriter = new XmlTextWriter(ms, Encoding.ASCII);
+            XmlTextWriter XmlWriter = new XmlTextWriter(ms, new UTF8Encoding(false));
             serializer.Serialize(XmlWriter, Obj);
-            string Xml = Encoding.ASCII.GetString(ms.ToArray());
+            string Xml = Encoding.UTF8.GetString(ms.ToArray());
             return Xml;
         }
 

@@ -83,7 +83,7 @@ namespace MRDSLauncher
                     {
 
                         byte[] descyptMsrdsHeader = SerializeHelper.Decode(binReader.ReadBytes(mrdsPackageSize), string.Empty, string.Empty);
-                        mrdsHeader = (MRDSHeader)SerializeHelper.FromXml(Encoding.ASCII.GetString(descyptMsrdsHeader), typeof(MRDSHeader));
+                        mrdsHeader = (MRDSHeader)SerializeHelper.FromXml(Encoding.UTF8.GetString(descyptMsrdsHeader), typeof(MRDSHeader));
 
                         if (mrdsHeader.FormatVersion == string.Empty)
                         {
@@ -242,7 +242,7 @@ namespace MRDSLauncher
                             {
                                 RegistryHelper.StoreCopyrightCheck(mrdsHeader.PackageGUID);
                             }
-                            targetHeader = (AddtionalFileHeader)SerializeHelper.FromXml(Encoding.ASCII.GetString(decyptedTargetHeader), typeof(AddtionalFileHeader));
+                            targetHeader = (AddtionalFileHeader)SerializeHelper.FromXml(Encoding.UTF8.GetString(decyptedTargetHeader), typeof(AddtionalFileHeader));
                             nFileSize -= encryptedFilesInfoSize;
                         }
                     }
@@ -464,7 +464,7 @@ namespace MRDSLauncher
                         encryptedFilesInfoSize = binReader.ReadInt32();
 
                         byte[] binBuffer = SerializeHelper.Decode(binReader.ReadBytes(mrdsPackageSize), string.Empty, string.Empty);
-                        _mrdsHeader = (MRDSHeader)SerializeHelper.FromXml(Encoding.ASCII.GetString(binBuffer), typeof(MRDSHeader));
+                        _mrdsHeader = (MRDSHeader)SerializeHelper.FromXml(Encoding.UTF8.GetString(binBuffer), typeof(MRDSHeader));
                         if (_mrdsHeader.FormatVersion == string.Empty)
                         {
                             MessageBox.Show("External mrds file does not have correct msrds format.");
@@ -501,7 +501,7 @@ namespace MRDSLauncher
                             MessageBox.Show("External mrds file needs serial number or secondary key string");
                             return;
                         }
-                        _targetHeader = (AddtionalFileHeader)SerializeHelper.FromXml(Encoding.ASCII.GetString(decyptedTargetHeader), typeof(AddtionalFileHeader));
+                        _targetHeader = (AddtionalFileHeader)SerializeHelper.FromXml(Encoding.UTF8.GetString(decyptedTargetHeader), typeof(AddtionalFileHeader));
 
                         foreach (EmbeddedFile efile in _targetHeader.AdditionsList)
                         {
