@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
@@ -96,19 +98,21 @@ namespace MRDSAutoLauncher.Tests
         }
 
         [Theory]
-        [InlineData("", "This mrds file does not have correct msrds format.")]
-        [InlineData("one", "This mrds file does not have correct msrds format.")]
-        [InlineData("1.1", "This mrds file need higher MRDS Auto Launcher. Please install latest version of MRDS Launcher from the http://www.brataro.net.")]
-        public void PackageOfAnotherFormatIsRefusedAndNothingIsDeployed(string formatVersion, string message)
+        [InlineData("", "This mrds file does not have correct msrds format.", "b.txt")]
+        [InlineData("one", "This mrds file does not have correct msrds format.", "b.txt")]
+        [InlineData("1.1", "This mrds file need higher MRDS Auto Launcher. Please install latest version of MRDS Launcher from the http://www.brataro.net.", "b.txt")]
+        [InlineData("1.0", "This mrds file does not have correct msrds format.", @"..\..\..\b.txt")]
+        public void PackageOfAnotherFormatIsRefusedAndNothingIsDeployed(string formatVersion, string message, string path)
         {
             Mrds.Register(true, false);
-            Package package = new Package().Add("a.txt");
+            Package package = new Package().Add("a.txt").Add(path);
             package.Header.FormatVersion = formatVersion;
             Run run = new Run().Launcher(package.Save());
 
             Assert.Equal(message, run.Messages[0]);
             Assert.Null(run.Deployed);
             Assert.False(Directory.Exists(Mrds.Standard + package.Folder));
+            Assert.False(File.Exists(Mrds.Standard + package.Folder + path));
         }
 
         [Fact]
@@ -125,15 +129,19 @@ namespace MRDSAutoLauncher.Tests
             Assert.False(File.Exists(Mrds.Standard + package.Folder + @"robot\robot.csproj.bak"));
         }
 
-        [Fact]
-        public void ExternalLinkDeploysTheLinkedPackageToo()
+        [Theory]
+        [InlineData("", "b.txt", null)]
+        [InlineData("de-DE", "b.txt", null)]
+        [InlineData("", @"..\..\..\b.txt", "External mrds file does not have correct msrds format.")]
+        public void ExternalLinkDeploysTheLinkedPackageInAnyCultureButNoFileOutsideMrds(string culture, string path, string message)
         {
             Mrds.Register(true, false);
+            CultureInfo.DefaultThreadCurrentCulture = culture == "" ? null : new CultureInfo(culture);
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/other.mrds";
             free.Stop();
-            Package other = new Package().Add("b.txt");
+            Package other = new Package().Add(path);
             byte[] body = other.ToBytes();
             HttpListener server = new HttpListener();
             server.Prefixes.Add(url.Replace("other.mrds", ""));
@@ -147,9 +155,11 @@ namespace MRDSAutoLauncher.Tests
             Package package = new Package().Add("a.txt").Add(url, mode: "EXLINK");
             Run run = new Run().Launcher(package.Save());
             server.Stop();
+            CultureInfo.DefaultThreadCurrentCulture = null;
 
-            Assert.Equal(new[] { package.Folder + "a.txt", "[ " + url + " ]", other.Folder + "b.txt" }, run.Deployed);
-            Assert.True(File.Exists(Mrds.Standard + other.Folder + "b.txt"));
+            Assert.Equal(message == null ? new string[0] : new[] { message }, run.Messages);
+            Assert.Equal(new[] { package.Folder + "a.txt", "[ " + url + " ]", other.Folder + path }.Take(message == null ? 3 : 2), run.Deployed);
+            Assert.Equal(message == null, File.Exists(Mrds.Standard + other.Folder + path));
         }
 
         [Theory]

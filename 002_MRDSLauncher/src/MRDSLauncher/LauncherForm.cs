@@ -95,7 +95,7 @@ namespace MRDSLauncher
 
                         try
                         {
-                            if (System.Double.Parse(mrdsHeader.FormatVersion) > MRDS_FORMAT_NUMBER_OF_THIS_LAUNCHER)
+                            if (System.Double.Parse(mrdsHeader.FormatVersion, System.Globalization.CultureInfo.InvariantCulture) > MRDS_FORMAT_NUMBER_OF_THIS_LAUNCHER)
                             {
                                 MessageBox.Show("This mrds file need higher MRDS Auto Launcher. Please install latest version of MRDS Launcher from the http://www.brataro.net.");
                                 string targetUrl = "http://www.brataro.net";
@@ -258,6 +258,13 @@ namespace MRDSLauncher
                         //--- External link Processed in Only one loop 
                         if (efile.EmbeddedMode == string.Empty)
                         {
+                            if (!IsInMRDSRootDirectory(targetFile))
+                            {
+                                MessageBox.Show("This mrds file does not have correct msrds format.");
+                                Close();
+                                System.Windows.Forms.Application.Exit();
+                                return;
+                            }
                             if (System.IO.File.Exists(targetFile))
                             {
                                 FileInfo fileInfo = new FileInfo(targetFile);
@@ -473,7 +480,7 @@ namespace MRDSLauncher
 
                         try
                         {
-                            if (System.Double.Parse(_mrdsHeader.FormatVersion) > MRDS_FORMAT_NUMBER_OF_THIS_LAUNCHER)
+                            if (System.Double.Parse(_mrdsHeader.FormatVersion, System.Globalization.CultureInfo.InvariantCulture) > MRDS_FORMAT_NUMBER_OF_THIS_LAUNCHER)
                             {
                                 MessageBox.Show("External mrds file need higher MRDS Auto Launcher. Please install latest version of MRDS Launcher.");
                                 return;
@@ -508,6 +515,11 @@ namespace MRDSLauncher
                             string targetFile = _MRDSRootDirectory + efile.TargetPath;
                             if (efile.EmbeddedMode == string.Empty)
                             {
+                                if (!IsInMRDSRootDirectory(targetFile))
+                                {
+                                    MessageBox.Show("External mrds file does not have correct msrds format.");
+                                    return;
+                                }
                                 if (System.IO.File.Exists(targetFile))
                                 {
                                     FileInfo fileInfo = new FileInfo(targetFile);
@@ -653,6 +665,12 @@ namespace MRDSLauncher
                     MessageBox.Show(e.ToString());
                 }
             }
+        }
+
+        //--- a package's file is written only inside the MRDS root directory
+        private bool IsInMRDSRootDirectory(string targetFile)
+        {
+            return System.IO.Path.GetFullPath(targetFile).StartsWith(System.IO.Path.GetFullPath(_MRDSRootDirectory), StringComparison.OrdinalIgnoreCase);
         }
 
         private void LauncherForm_Load(object sender, EventArgs e)
