@@ -195,15 +195,18 @@ namespace MRDSAutoLauncher.Tests
             Assert.EndsWith(@"\world.launcher.manifest.xml", launched);
         }
 
-        [Fact]
-        public void PostEventCommandIsStartedInMrdsAfterDeploying()
+        [Theory]
+        [InlineData(DialogResult.Yes, new[] { "vpl.exe " })]
+        [InlineData(DialogResult.No, new string[0])]
+        public void PostEventCommandIsStartedInMrdsAfterDeployingOnlyIfTheUserSaysYes(DialogResult answer, string[] launched)
         {
             Mrds.Register(true, false);
             Package package = new Package().Add("a.txt");
             package.Header.PostEventCommand = @"bin\vpl.exe";
-            new Run().Launcher(package.Save());
+            Run run = new Run { Answer = message => answer }.Launcher(package.Save());
 
-            Assert.Equal(new[] { "vpl.exe " }, Mrds.Launched());
+            Assert.Equal("Do you want to run below command:" + Environment.NewLine + @"bin\vpl.exe", Assert.Single(run.Messages));
+            Assert.Equal(launched, Mrds.Launched());
         }
     }
 }

@@ -428,7 +428,8 @@ namespace MRDSLauncher
                     LaunchTarget(mrdsHeader);
                 }
 
-                if (mrdsHeader.PostEventCommand != string.Empty)
+                if (mrdsHeader.PostEventCommand != string.Empty &&
+                    MessageBox.Show("Do you want to run below command:" + System.Environment.NewLine + mrdsHeader.PostEventCommand, "Confirm to run", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     ProcessStartInfo launcherStartInfo = new ProcessStartInfo(mrdsHeader.PostEventCommand);
                     launcherStartInfo.WorkingDirectory = _MRDSRootDirectory;
