@@ -344,39 +344,39 @@ namespace Common
         /// <returns></returns>
         private static bool CheckCodeFilesinDirectory(string initialDirectory)
         {
-            bool bln = true;
+            bool codeFilesFound = true;
 
             if (!File.Exists(initialDirectory + "bin\\DssHost.exe"))
             {
-                bln = false;
+                codeFilesFound = false;
             }
 
             if (!File.Exists(initialDirectory + "bin\\DssNewService.exe"))
             {
-                bln = false;
+                codeFilesFound = false;
             }
 
             if (!File.Exists(initialDirectory + "bin\\RoboticsCommon.dll"))
             {
-                bln = false;
+                codeFilesFound = false;
             }
 
             if (!File.Exists(initialDirectory + "bin\\SimulationCommon.dll"))
             {
-                bln = false;
+                codeFilesFound = false;
             }
 
             if (!File.Exists(initialDirectory + "bin\\SimulationEngine.dll"))
             {
-                bln = false;
+                codeFilesFound = false;
             }
 
             if (!File.Exists(initialDirectory + "bin\\VPL.exe"))
             {
-                bln = false;
+                codeFilesFound = false;
             }
 
-            return bln;
+            return codeFilesFound;
         }
 
         public static string GetCurrentLauncherVersion()

@@ -351,13 +351,13 @@ namespace Common
             {
                 string[] dirStrArray = registryKey.GetValueNames();
                 string mrdsDirStr = "";
-                int found;
+                int endIdx;
                 foreach (string dirStr in dirStrArray)
                 {
                     if (dirStr.Contains(_MRDSStr))
                     {
-                        found = dirStr.IndexOf(_MRDSStr) + _MRDSStr.Length;
-                        mrdsDirStr = dirStr.Substring(0, found);
+                        endIdx = dirStr.IndexOf(_MRDSStr) + _MRDSStr.Length;
+                        mrdsDirStr = dirStr.Substring(0, endIdx);
                         break;
                     }
                 }
@@ -384,13 +384,13 @@ namespace Common
             {
                 string[] dirStrArray = registryKey.GetValueNames();
                 string mrdsDirStr = "";
-                int found;
+                int endIdx;
                 foreach (string dirStr in dirStrArray)
                 {
                     if (dirStr.Contains(_MRDSExpressStr))
                     {
-                        found = dirStr.IndexOf(_MRDSExpressStr) + _MRDSExpressStr.Length;
-                        mrdsDirStr = dirStr.Substring(0, found);
+                        endIdx = dirStr.IndexOf(_MRDSExpressStr) + _MRDSExpressStr.Length;
+                        mrdsDirStr = dirStr.Substring(0, endIdx);
                         break;
                     }
                 }
@@ -413,32 +413,32 @@ namespace Common
         /// <returns>true if saying yes.</returns>
         private static bool CheckCodeFilesinDirectory(string initialDirectory)
         {
-            bool existExpress = true;
+            bool codeFilesFound = true;
             if (File.Exists(initialDirectory + @"bin\DssHost.exe") == false)
             {
-                existExpress = false;
+                codeFilesFound = false;
             }
             if (File.Exists(initialDirectory + @"bin\DssNewService.exe") == false)
             {
-                existExpress = false;
+                codeFilesFound = false;
             }
             if (File.Exists(initialDirectory + @"bin\RoboticsCommon.dll") == false)
             {
-                existExpress = false;
+                codeFilesFound = false;
             }
             if (File.Exists(initialDirectory + @"bin\SimulationCommon.dll") == false)
             {
-                existExpress = false;
+                codeFilesFound = false;
             }
             if (File.Exists(initialDirectory + @"bin\SimulationEngine.dll") == false)
             {
-                existExpress = false;
+                codeFilesFound = false;
             }
             if (File.Exists(initialDirectory + @"bin\VPL.exe") == false)
             {
-                existExpress = false;
+                codeFilesFound = false;
             }
-            return existExpress;
+            return codeFilesFound;
         }
 
         /// <summary>
