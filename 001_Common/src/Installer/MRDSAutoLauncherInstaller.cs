@@ -57,7 +57,6 @@ namespace MRDSAutoLauncherInstallLibrary
                         string setupDir = this.Context.Parameters["TARGETDIR"];
                         string mrdsExpressRoot = RegistryHelper.GetMRDSExpressRootDirectory();
                         string mrdsStandardRoot = RegistryHelper.GetMRDSRootDirectory();
-                        string msgStr = string.Empty;
 
                         if (mrdsExpressRoot == string.Empty && mrdsStandardRoot == string.Empty)
                         {
